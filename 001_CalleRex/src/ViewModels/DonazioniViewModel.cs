@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CalleRex.Core.Abstractions;
 using CalleRex.Core.Models;
 using CalleRex.Core.Persist;
 using Hashtable = CalleRex.Core.Hashtable;
@@ -58,7 +59,7 @@ namespace CalleRex.ViewModels
             ini = ini.Date;
             // Single quotes in the id are doubled so the id stays inside one SQL string literal. A
             // null id gives an empty literal.
-            var param = new string[] { "DataVersamento >= " + DataStore.Date(ini), "DataVersamento < " + DataStore.Date(fin), "Cliente = '" + id?.Replace("'", "''") + "'" };
+            var param = new string[] { "DataVersamento >= " + DataStore.Date(ini), "DataVersamento < " + DataStore.Date(fin), "IdDonatore = '" + id?.Replace("'", "''") + "'" };
             var parll = new List<string>(param);
             // Extra filters are added after the date conditions.
             if (otherparams != null && otherparams.Length != 0)
