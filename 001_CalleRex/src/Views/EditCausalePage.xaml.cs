@@ -16,6 +16,12 @@ namespace CalleRex.Views
     {
         public Causale Item { get; set; }
 
+        public EditCausalePage()
+        {
+            this.InitializeComponent();
+            this.Loaded += EditCausalePage_Loaded;
+        }
+
         #region Event Handlers
 
         private void EditCausalePage_Loaded(object sender, RoutedEventArgs e)

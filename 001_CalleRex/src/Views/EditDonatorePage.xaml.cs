@@ -18,6 +18,13 @@ namespace CalleRex.Views
     {
         public Donatore Item { get; set; }
 
+        public EditDonatorePage()
+        {
+            this.InitializeComponent();
+            this.Loaded += EditDonatorePage_Loaded;
+            nominativo.LostFocus += Nominativo_LostFocus;
+        }
+
         /// <summary>
         /// Up and Down move focus to the previous or next field. Marking the key handled here keeps
         /// it from bubbling up as KeyDown handling in the focused control.
@@ -76,8 +83,8 @@ namespace CalleRex.Views
         {
             AppBarButton button = (AppBarButton) sender;
 
-            // Only "Elimina" deletes, and only after confirmation; every other button, including
-            // "Salva", just navigates back when possible.
+            // Only "Elimina" deletes, and only after confirmation; "Donazioni" opens the donor's
+            // donations; every other button, including "Salva", just navigates back when possible.
             if (button.Content.ToString() == "Elimina")
             {
                 MessageDialog dialog = new MessageDialog("Operazione non reversibile", "Eliminare il nominativo?");
@@ -87,10 +94,24 @@ namespace CalleRex.Views
 
                 await dialog.ShowAsync();
             }
+            else if (button.Content.ToString() == "Donazioni")
+            {
+                NavigationService.Navigate(typeof(DonatoreDettaglioPage), Item);
+            }
             else
             {
                 if (NavigationService.CanGoBack) NavigationService.GoBack();
             }
+        }
+
+        /// <summary>
+        /// "Fatto": saves the donor, added or updated as IsNew says, then goes back.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            if (Item.IsNew) App.Manager.Donatori.AddItem(Item);
+            else App.Manager.Donatori.EditItem(Item);
+            if (NavigationService.CanGoBack) NavigationService.GoBack();
         }
 
         private void ComboBox_PreviewKeyDown(object sender, KeyRoutedEventArgs e)

@@ -23,6 +23,12 @@ namespace CalleRex.Views
         public Donazione Item { get; set; }
         bool nocodice = false;
 
+        public EditDonazionePage()
+        {
+            this.InitializeComponent();
+            this.Loaded += EditCausalePage_Loaded;
+        }
+
         /// <summary>
         /// Carico la Lista delle Causali e imposto il focus sul controllo giusto
         /// </summary>

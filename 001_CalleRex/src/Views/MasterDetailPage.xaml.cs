@@ -18,6 +18,13 @@ namespace CalleRex.Views
         /// SampleItems and Selected have a source before loading starts.
         /// </summary>
         public MasterDetailViewModel ViewModel { get; } = new MasterDetailViewModel();
+
+        public MasterDetailPage()
+        {
+            this.InitializeComponent();
+            this.Loaded += MasterDetailPage_Loaded;
+        }
+
        private async void MasterDetailPage_Loaded(object sender, RoutedEventArgs e)
         {
             

@@ -15,6 +15,13 @@ namespace CalleRex.Views
     {
         public DonatoriViewModel ViewModel { get; set; }
 
+        public RicerchePage()
+        {
+            this.InitializeComponent();
+            ViewModel = App.Manager.Donatori;
+            this.Loaded += RicerchePage_Loaded;
+        }
+
         private void RicerchePage_Loaded(object sender, RoutedEventArgs e)
         {
             // Puts the cursor in the first filter field as soon as the page loads.

@@ -42,7 +42,7 @@ namespace CalleRex.Views
         /// <summary>
         /// Holds one Grid per printed sheet. The print callbacks treat index i as page i + 1.
         /// </summary>
-        static List<UIElement> _elementsstoPrint = null;
+        static List<UIElement> _elementsstoPrint = new List<UIElement>();
         static List<int> _indexsToPrint = new List<int>();
         static bool landscape = false;
         static uint _numcopie = 1;
@@ -59,6 +59,13 @@ namespace CalleRex.Views
         bool undo = false;
         int undo_first;
         StackPanel ll;
+
+        public StampaPage()
+        {
+            this.InitializeComponent();
+            this.Loaded += StampaPage_Loaded;
+            this.Unloaded += StampaPage_Unloaded;
+        }
 
         /// <summary>
         /// The navigation parameter picks the layout. A List&lt;Donatore&gt; gives a donor list and
@@ -441,6 +448,7 @@ namespace CalleRex.Views
                     pageSize = new Size(760, 1056);
                     StampaPage.landscape = false;
                     undo = true;
+                    undo_first = start.NumCode;
                     gridpag = new Grid();
                     gridpag.Padding = new Thickness(50, 90, 40, 90);
                     gridpag.RowSpacing = 40;
