@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using CalleRex.Core.Models;
 using CalleRex.Core.Persist;
 using CalleRex.Core.Services;
@@ -40,7 +41,7 @@ namespace CalleRex.Core.Abstractions
             LoadLastItemsCommand = new Command(LoadLastItems);
         }
 
-        public System.Threading.Tasks.Task InitAsync()
+        public Task InitAsync()
         {
             return DataStore.InitAsync(DataStoreName, _info);
         }
@@ -84,6 +85,9 @@ namespace CalleRex.Core.Abstractions
             if (listed != null) Items.Remove(listed);
         }
 
+        /// <summary>
+        /// Puts the item in place of the listed one with its Id, or adds it.
+        /// </summary>
         void Sostituisci(T item)
         {
             int i = Items.IndexOf(GetItem(item.Id));
@@ -125,8 +129,7 @@ namespace CalleRex.Core.Abstractions
             try
             {
                 await DataStore.UpdateItemAsync(item, FillFields(item, _info));
-                int i = Items.IndexOf(GetItem(item.Id));
-                if (i >= 0) Items[i] = item;
+                Sostituisci(item);
                 Completed?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)
