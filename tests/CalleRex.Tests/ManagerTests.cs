@@ -42,10 +42,13 @@ namespace CalleRex.Tests
             await salvata;
             Assert.Same(copia, causali.GetItem(causale.Id));
 
+            // The load may end on another thread before Execute returns: IsBusy is watched as it is set.
+            bool occupato = false;
+            causali.PropertyChanged += (s, e) => occupato |= e.PropertyName == nameof(causali.IsBusy) && causali.IsBusy;
             var caricate = ServerFixture.Fine(causali);
             causali.LoadItemsCommand.Execute(null);
-            Assert.True(causali.IsBusy);
             await caricate;
+            Assert.True(occupato);
             Assert.False(causali.IsBusy);
             Assert.Equal("Quote", causali.Items.Single(o => o.Id == causale.Id).Descrizione);
         }

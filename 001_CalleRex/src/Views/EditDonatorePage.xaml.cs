@@ -83,9 +83,13 @@ namespace CalleRex.Views
         {
             AppBarButton button = (AppBarButton) sender;
 
-            // Only "Elimina" deletes, and only after confirmation; "Donazioni" opens the donor's
-            // donations; every other button, including "Salva", just navigates back when possible.
-            if (button.Content.ToString() == "Elimina")
+            // Only "Elimina" deletes, and only after confirmation; "Salva" saves through Button_Click;
+            // "Donazioni" opens the donor's donations; every other button just navigates back when possible.
+            if (button.Content.ToString() == "Salva")
+            {
+                Button_Click(sender, e);
+            }
+            else if (button.Content.ToString() == "Elimina")
             {
                 MessageDialog dialog = new MessageDialog("Operazione non reversibile", "Eliminare il nominativo?");
 
@@ -105,7 +109,7 @@ namespace CalleRex.Views
         }
 
         /// <summary>
-        /// "Fatto": saves the donor, added or updated as IsNew says, then goes back.
+        /// "Fatto" and "Salva": save the donor, added or updated as IsNew says, then goes back.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {

@@ -18,6 +18,8 @@ namespace CalleRex.Views
         public RicerchePage()
         {
             this.InitializeComponent();
+            this.data_ini.Date = new DateTime(DateTime.Today.Year, 1, 1);
+            this.data_fin.Date = DateTime.Today;
             ViewModel = App.Manager.Donatori;
             this.Loaded += RicerchePage_Loaded;
         }
@@ -123,7 +125,7 @@ namespace CalleRex.Views
             if (!string.IsNullOrEmpty(valore.Text))
             {
                 decimal.TryParse(valore.Text, out var cate);
-                // Throws if either date picker is empty, because Value is read without a check.
+                // Value is read without a check: the constructor gives both date pickers a start date.
                 // AddDays(1) makes the "Al" day inclusive: 1–31 March searches from midnight 1
                 // March up to, but not including, midnight 1 April.
                 items = items.Where(o => GetValoreDonazione(o, data_ini.Date.Value.Date, data_fin.Date.Value.Date.AddDays(1)) >= cate).ToList();

@@ -810,6 +810,13 @@ namespace CalleRex.Views
             {
                 MessagingCenter.Send(ex, "Error");
             }
+            // Labels and slips await CreaNextId, so their sheets can come after Loaded has shown an
+            // empty preview: the preview is then built here from the new sheets.
+            if (IsLoaded)
+            {
+                primavolta = false;
+                StampaPage_Loaded(this, null);
+            }
             // This path always reports true, including when an error was caught above.
             return await Task.FromResult(true);
         }
