@@ -96,7 +96,7 @@ namespace CalleRex.Tests
             var donazione = new Donazione
             {
                 Id = Guid.NewGuid().ToString(), IsNew = true, IdDonatore = idDonatore, DataRegistrazione = DateTime.Today,
-                DataVersamento = new DateTime(2026, 4, 15), Causale = new Causale { Codice = "OFF", Importo = 50m }, Importo = 50m
+                DataVersamento = new DateTime(2026, 4, 15), Causale = new Causale { Codice = "OFF", Importo = 50m }, Importo = 25m
             };
             var fatto = ServerFixture.Fine(donazioni);
             donazioni.AddItem(donazione);
@@ -107,6 +107,8 @@ namespace CalleRex.Tests
             Assert.Single(await donazioni.GetDirectList(new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), idDonatore));
             Assert.Empty(await donazioni.GetDirectList(new DateTime(2026, 4, 16), new DateTime(2026, 4, 30), filtro));
             Assert.Empty(await donazioni.GetDirectList(new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), Guid.NewGuid().ToString()));
+            // The stored amount is the donation's own, not its reason's default.
+            Assert.Single(await donazioni.GetDirectList(new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), idDonatore, new[] { "Importo = 25" }));
 
             fatto = ServerFixture.Fine(donazioni);
             donazioni.RemoveItem(donazione);

@@ -43,9 +43,10 @@ namespace CalleRex.ViewModels
             // The year is stored as its own field, taken from DataVersamento, so it always agrees
             // with the payment date.
             DatiFields.Add("AnnoVersamento", item.DataVersamento.Year);
-            // Code and amount are read from Causale, so Causale must not be null here.
+            // The code is read from Causale, so Causale must not be null here. The amount is the
+            // donation's own.
             DatiFields.Add("CausaleCodice", item.Causale.Codice);
-            DatiFields.Add("Importo", item.Causale.Importo);
+            DatiFields.Add("Importo", item.Importo);
             return DatiFields;
         }
 

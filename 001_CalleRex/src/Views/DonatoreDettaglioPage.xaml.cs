@@ -101,10 +101,8 @@ namespace CalleRex.Views
 
         private async void ReloadData()
         {
-            // Clearing happens before the awaited load, so the list stays empty until the data
-            // arrives; a second reload started meanwhile can add its items alongside the first.
-            this.Items.Clear();
-
+            // Clearing happens after the awaited load, so a second reload started meanwhile does not
+            // add its items alongside the first.
             var filters = new List<string>();
 
             // A single quote in the donor Id is doubled so the value stays inside the quoted
@@ -117,6 +115,7 @@ namespace CalleRex.Views
             // filling the view and computing the totals.
             var newlist = lista.OrderByDescending(o => o.DataVersamento).ToList();
 
+            this.Items.Clear();
             foreach (Donazione item in newlist)
             {
                 this.Items.Add(item);

@@ -26,8 +26,12 @@ namespace CalleRex.Views
             this.datadal.SelectedDateChanged += Data_SelectedDateChanged;
             this.datala.SelectedDateChanged += Data_SelectedDateChanged;
             this.ViewModel = App.Manager.Donazioni;
-            // Every completion of the view model reloads this page's filtered list.
-            this.ViewModel.Completed += (ss, ee) => ReloadData();
+        }
+
+        // While the page is shown, every completion of the view model reloads its filtered list.
+        void ViewModel_Completed(object sender, EventArgs e)
+        {
+            ReloadData();
         }
 
         void Data_SelectedDateChanged(DatePicker sender, DatePickerSelectedValueChangedEventArgs args)
@@ -37,12 +41,19 @@ namespace CalleRex.Views
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
+            this.ViewModel.Completed += ViewModel_Completed;
             // Loads everything only on the first visit when nothing is running; later visits fetch
             // just the latest items.
             if (ViewModel.Items.Count == 0 && !ViewModel.IsBusy)
                 ViewModel.LoadItemsCommand?.Execute(default);
             else ViewModel.LoadLastItemsCommand?.Execute(default);
             base.OnNavigatedTo(e);
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            this.ViewModel.Completed -= ViewModel_Completed;
+            base.OnNavigatedFrom(e);
         }
 
         async void AppBarButton_Click(object sender, RoutedEventArgs e)
@@ -88,9 +99,8 @@ namespace CalleRex.Views
 
         async void ReloadData()
         {
-            // Items is cleared before the await, so the list is empty while loading; overlapping
-            // reloads from quick date changes can each append their results.
-            this.Items.Clear();
+            // Items is cleared only once the results are in, so overlapping reloads from quick date
+            // changes do not each append theirs.
             List<string> l = new List<string>();
 
             // The empty array passes no extra criteria; only the two dates restrict the query, and
@@ -105,7 +115,7 @@ namespace CalleRex.Views
                 // lowered.
                 q = q.Where(o => (o.Nominativo?.ToLower() ?? "").Contains(filt)
                                 || (o.CodiceDonatore?.ToLower() ?? "").Contains(filt)
-                                || (o.Causale?.Codice.ToLower() ?? "").Contains(filt)
+                                || (o.Causale?.Codice?.ToLower() ?? "").Contains(filt)
                                 ).ToList();
             }
 
@@ -113,6 +123,7 @@ namespace CalleRex.Views
             // whatever order the query returns.
             q = q.OrderByDescending(o => o.DataVersamento).ToList();
 
+            this.Items.Clear();
             foreach (var item in q)
                 this.Items.Add(item);
 

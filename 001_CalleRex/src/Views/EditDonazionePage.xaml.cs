@@ -163,7 +163,7 @@ namespace CalleRex.Views
 
             //aggiorno l'importo
             if (decimal.TryParse(importo.Text, NumberStyles.Currency, CultureInfo.CurrentCulture, out decimal imp))
-                Item.Causale.Importo = imp;
+                Item.Importo = Item.Causale.Importo = imp;
             else
             {
                 var dialog = new MessageDialog("Indicare un importo valido");
@@ -224,7 +224,7 @@ namespace CalleRex.Views
             {
                 if (!(args.ChosenSuggestion is Causale cc)) return;
                 // Duplica gives the donation its own causale. The causale's default amount is
-                // copied into importo, and on save that text overwrites the copy's Importo.
+                // copied into importo, and on save that text sets the donation's and the copy's Importo.
                 Item.Causale = App.Manager.Causali.Duplica(cc);
                 importo.Text = cc.Importo.ToString("c");
             }
@@ -238,7 +238,7 @@ namespace CalleRex.Views
                 if (string.IsNullOrEmpty(filt))
                     causa.ItemsSource = App.Manager.Causali.Items;
                 else
-                    causa.ItemsSource = App.Manager.Causali.Items.Where(o => o.Codice.Contains(filt) || (o.Descrizione?.ToLower() ?? "").Contains(filt)).ToList();
+                    causa.ItemsSource = App.Manager.Causali.Items.Where(o => (o.Codice?.ToLower() ?? "").Contains(filt) || (o.Descrizione?.ToLower() ?? "").Contains(filt)).ToList();
             }
         }
 

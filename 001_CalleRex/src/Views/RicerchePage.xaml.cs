@@ -125,10 +125,10 @@ namespace CalleRex.Views
             if (!string.IsNullOrEmpty(valore.Text))
             {
                 decimal.TryParse(valore.Text, out var cate);
-                // Value is read without a check: the constructor gives both date pickers a start date.
-                // AddDays(1) makes the "Al" day inclusive: 1–31 March searches from midnight 1
-                // March up to, but not including, midnight 1 April.
-                items = items.Where(o => GetValoreDonazione(o, data_ini.Date.Value.Date, data_fin.Date.Value.Date.AddDays(1)) >= cate).ToList();
+                // A picker left empty leaves its end of the range open. AddDays(1) makes the "Al" day
+                // inclusive: 1–31 March searches from midnight 1 March up to, but not including,
+                // midnight 1 April.
+                items = items.Where(o => GetValoreDonazione(o, data_ini.Date?.Date ?? DateTime.MinValue, data_fin.Date?.Date.AddDays(1) ?? DateTime.MaxValue) >= cate).ToList();
             }
             // Sorts by postal code, then city, then name. Printing receives this order.
             var gino = items.OrderBy(o => o.CAPNumerico).ThenBy(o => o.Citta).ThenBy(o => o.Nominativo);

@@ -101,6 +101,9 @@ namespace CalleRex.Views
 
         private async void StampaPage_Unloaded(object sender, RoutedEventArgs e)
         {
+            // Leaving the page releases the print handler; the print button registers it again.
+            if (printMan != null)
+                printMan.PrintTaskRequested -= PrintMan_PrintTaskRequested;
             if(undo)
             {
                 // Hands back the codes reserved in Stampa, starting from undo_first.
@@ -196,6 +199,7 @@ namespace CalleRex.Views
                 printDocument.GetPreviewPage += PrintDocument_GetPreviewPage;
                 printDocument.AddPages += PrintDocument_AddPages;
                 printMan = PrintManager.GetForCurrentView();
+                printMan.PrintTaskRequested -= PrintMan_PrintTaskRequested;
                 printMan.PrintTaskRequested += PrintMan_PrintTaskRequested;
             }
             catch (Exception ex) { MessagingCenter.Send(ex, "Error"); }
