@@ -142,7 +142,7 @@ namespace CalleRex.Views
         private void DeleteCommandInvoked(IUICommand command)
         {
             App.Manager.Donatori.RemoveItem(Item);
-            if (CalleRex.Services.NavigationService.CanGoBack) CalleRex.Services.NavigationService.GoBack();
+            if (NavigationService.CanGoBack) NavigationService.GoBack();
         }
     }
 }

@@ -26,13 +26,13 @@ namespace CalleRex.Views
         public EditDonazionePage()
         {
             this.InitializeComponent();
-            this.Loaded += EditCausalePage_Loaded;
+            this.Loaded += EditDonazionePage_Loaded;
         }
 
         /// <summary>
         /// Carico la Lista delle Causali e imposto il focus sul controllo giusto
         /// </summary>
-        private void EditCausalePage_Loaded(object sender, RoutedEventArgs e)
+        private void EditDonazionePage_Loaded(object sender, RoutedEventArgs e)
         {
             // Causali are loaded only once, when the list is still empty. Matching causa at save
             // time reads this list.
