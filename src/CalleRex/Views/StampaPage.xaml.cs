@@ -42,7 +42,7 @@ namespace CalleRex.Views
         /// <summary>
         /// Holds one Grid per printed sheet. The print callbacks treat index i as page i + 1.
         /// </summary>
-        static List<UIElement> _elementsstoPrint = new List<UIElement>();
+        static List<UIElement> _elementsToPrint = new List<UIElement>();
         static List<int> _indexsToPrint = new List<int>();
         static bool landscape = false;
         static uint _numcopie = 1;
@@ -58,7 +58,7 @@ namespace CalleRex.Views
         /// </summary>
         bool undo = false;
         int undo_first;
-        StackPanel ll;
+        StackPanel pagine;
 
         public StampaPage()
         {
@@ -125,7 +125,7 @@ namespace CalleRex.Views
             // 1123.2 high. In landscape the two are swapped.
             Size spagina = new Size(8.3 * 96, 11.7 * 96);
 
-            ll = new StackPanel();
+            pagine = new StackPanel();
             ScaleTransform sc = new ScaleTransform();
             sc.ScaleX = 3.0d;
             sc.ScaleY = 3.0d;
@@ -134,44 +134,44 @@ namespace CalleRex.Views
             // slips and portrait otherwise.
             if(landscape)
             {
-                ll.MaxWidth = 11.7 * 96;
-                ll.MinWidth = 11.7 * 96;
+                pagine.MaxWidth = 11.7 * 96;
+                pagine.MinWidth = 11.7 * 96;
                 spagina = new Size(11.7 * 96, 8.3 * 96);
             }
             else
             {
-                ll.MaxWidth = 8.3 * 96;
-                ll.MinWidth = 8.3 * 96;
+                pagine.MaxWidth = 8.3 * 96;
+                pagine.MinWidth = 8.3 * 96;
             }
-            ll.HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center;
-            ll.BorderThickness = new Thickness(4, 4, 4, 4);
-            ll.BorderBrush = new SolidColorBrush(Windows.UI.Colors.Gray);
-            ll.Background = new SolidColorBrush(Windows.UI.Colors.White);
+            pagine.HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Center;
+            pagine.BorderThickness = new Thickness(4, 4, 4, 4);
+            pagine.BorderBrush = new SolidColorBrush(Windows.UI.Colors.Gray);
+            pagine.Background = new SolidColorBrush(Windows.UI.Colors.White);
             SolidColorBrush bordoobbligatorio = new SolidColorBrush(Windows.UI.Colors.LightGray);
 
-            for (int i = 0; i < _elementsstoPrint.Count; i++)
+            for (int i = 0; i < _elementsToPrint.Count; i++)
             {
                 // Every page Stampa produces is a Grid. Each one gets a white background and a
                 // minimum size of one full sheet, so short pages still look like whole sheets on
                 // screen.
-                Grid p = _elementsstoPrint[i] as Grid;
-                p.Background = ll.Background;
+                Grid p = _elementsToPrint[i] as Grid;
+                p.Background = pagine.Background;
                 p.MinHeight = spagina.Height;
                 p.MinWidth = spagina.Width;
                 // The same UIElement instances go to the preview and to the print document.
-                ll.Children.Add(_elementsstoPrint[i]);
+                pagine.Children.Add(_elementsToPrint[i]);
                 // A grey 8-pixel separator goes between pages only, never after the last one.
-                if(i < _elementsstoPrint.Count - 1)
+                if(i < _elementsToPrint.Count - 1)
                 {
-                    ll.Children.Add(new Border() { MinHeight = 8, Background = ll.BorderBrush });
+                    pagine.Children.Add(new Border() { MinHeight = 8, Background = pagine.BorderBrush });
                 }
             }
-            cavolo.Content = ll;
+            anteprima.Content = pagine;
         }
         private async void AppBarButton_Click(object sender, RoutedEventArgs e)
         {
             // With no pages built, both buttons do nothing.
-            if (_elementsstoPrint != null && _elementsstoPrint.Count > 0)
+            if (_elementsToPrint != null && _elementsToPrint.Count > 0)
             {
                 if (!Windows.Graphics.Printing.PrintManager.IsSupported())
                 {
@@ -270,15 +270,15 @@ namespace CalleRex.Views
             // An empty range list means "all pages" and needs no check.
             if (customPageRanges.Count > 0)
             {
-                lock (_elementsstoPrint)
+                lock (_elementsToPrint)
                 {
                     bool match = false;
                     foreach (PrintPageRange pageRange in customPageRanges)
                     {
                         // A range counts as usable if either end falls within the page count. For
                         // example, with 3 pages the range 2-5 matches.
-                        if (pageRange.FirstPageNumber <= _elementsstoPrint.Count
-                            || pageRange.LastPageNumber <= _elementsstoPrint.Count)
+                        if (pageRange.FirstPageNumber <= _elementsToPrint.Count
+                            || pageRange.LastPageNumber <= _elementsToPrint.Count)
                         {
                             match = true;
                             break;
@@ -291,8 +291,8 @@ namespace CalleRex.Views
                             // If some range is usable but any range reaches past the last page,
                             // the dialog shows only a warning. Pages beyond the end are skipped
                             // later in AddPages.
-                            if (pageRange.FirstPageNumber > _elementsstoPrint.Count
-                               || pageRange.LastPageNumber > _elementsstoPrint.Count)
+                            if (pageRange.FirstPageNumber > _elementsToPrint.Count
+                               || pageRange.LastPageNumber > _elementsToPrint.Count)
                             {
                                 pageRangeOption.WarningText = "One of the ranges contains pages that are not present in the document";
                                 break;
@@ -325,11 +325,10 @@ namespace CalleRex.Views
         private void PrintDocument_AddPages(object sender, AddPagesEventArgs e)
         {
             IList<PrintPageRange> pageRange = e.PrintTaskOptions.CustomPageRanges;
-            PrintDocument pdoc = (PrintDocument)sender;
             // No custom ranges means every page, in order.
             if (pageRange.Count == 0)
             {
-                foreach (UIElement p in _elementsstoPrint)
+                foreach (UIElement p in _elementsToPrint)
                 {
                     printDocument.AddPage(p);
                 }
@@ -339,16 +338,16 @@ namespace CalleRex.Views
                 foreach (PrintPageRange ppr in pageRange)
                 {
                     // Ranges are 1-based. A range starting past the last page adds nothing.
-                    if (ppr.FirstPageNumber <= _elementsstoPrint.Count)
+                    if (ppr.FirstPageNumber <= _elementsToPrint.Count)
                     {
                         for (int i = ppr.FirstPageNumber; i <= ppr.LastPageNumber; i++)
                         {
                             // Pages past the end are skipped. With 3 pages, the range 2-5 adds
                             // pages 2 and 3.
-                            if (i <= _elementsstoPrint.Count)
+                            if (i <= _elementsToPrint.Count)
                             {
                                 // Overlapping or repeated ranges add the same page more than once.
-                                printDocument.AddPage(_elementsstoPrint[i - 1]);
+                                printDocument.AddPage(_elementsToPrint[i - 1]);
                             }
                         }
                     }
@@ -365,7 +364,7 @@ namespace CalleRex.Views
             {
                 // PageNumber is 1-based, so page 1 maps to index 0.
                 last_preview = e.PageNumber - 1;
-                UIElement p = _elementsstoPrint[e.PageNumber - 1];
+                UIElement p = _elementsToPrint[e.PageNumber - 1];
                 printDocument.SetPreviewPage(e.PageNumber, p);
             }
             catch(Exception ex)
@@ -380,13 +379,13 @@ namespace CalleRex.Views
             {
                 // The page count is final because every page is built in Stampa before printing
                 // starts.
-                printDocument.SetPreviewPageCount(_elementsstoPrint.Count, PreviewPageCountType.Final);
+                printDocument.SetPreviewPageCount(_elementsToPrint.Count, PreviewPageCountType.Final);
             }
             catch (Exception ex) { MessagingCenter.Send(ex, "Error"); }
         }
         #endregion LivePrint
         /// <summary>
-        /// Rebuilds _elementsstoPrint for the given items and picks the layout from titolo and the
+        /// Rebuilds _elementsToPrint for the given items and picks the layout from titolo and the
         /// runtime type of the first item. An empty list, or items of any other type, leaves no
         /// pages. Errors are reported through MessagingCenter, and the method always returns true.
         /// </summary>
@@ -401,7 +400,7 @@ namespace CalleRex.Views
             SolidColorBrush sfondobase = new SolidColorBrush(Windows.UI.Colors.White);
             try
             {
-                _elementsstoPrint.Clear();
+                _elementsToPrint.Clear();
                 // First page of a list: a single star column, with the title and subtitle rows on
                 // top.
                 Grid gridpag = new Grid();
@@ -448,7 +447,7 @@ namespace CalleRex.Views
                 {
                     // Reserves one code per donor before the sheets are built.
                     Item start = await App.Manager.CreaNextId(list.Count);
-                    _elementsstoPrint.Clear();
+                    _elementsToPrint.Clear();
                     pageSize = new Size(760, 1056);
                     StampaPage.landscape = false;
                     undo = true;
@@ -482,7 +481,7 @@ namespace CalleRex.Views
                         // row 1, column 1.
                         if (riga == 8)
                         {
-                            _elementsstoPrint.Add(gridpag);
+                            _elementsToPrint.Add(gridpag);
                             gridpag = new Grid();
                             gridpag.Padding = new Thickness(50, 90, 40, 90);
                             gridpag.RowSpacing = 40;
@@ -515,7 +514,7 @@ namespace CalleRex.Views
                         col++;
                     }
                     // The last page is added even when it is only partly filled.
-                    _elementsstoPrint.Add(gridpag);
+                    _elementsToPrint.Add(gridpag);
                     gridpag = null;
                 }
                 else if(titolo=="Bollettini" && list.Count > 0 && typeof(Donatore)==list[0].GetType())
@@ -523,7 +522,7 @@ namespace CalleRex.Views
                     // Slips reserve one code per donor. The first one is kept in undo_first so it
                     // can be undone on unload.
                     Item start = await App.Manager.CreaNextId(list.Count);
-                    _elementsstoPrint.Clear();
+                    _elementsToPrint.Clear();
                     pageSize = new Size(1056, 760);
                     StampaPage.landscape = true;
                     undo = true;
@@ -556,7 +555,7 @@ namespace CalleRex.Views
                         gridpag.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
                         gridpag.Children.Add(gridLotti);
                         Grid.SetColumn(gridLotti, 0);
-                        _elementsstoPrint.Add(gridpag);
+                        _elementsToPrint.Add(gridpag);
                     }
                 }
                 else if (list.Count > 0 && typeof(Donatore) == list[0].GetType())
@@ -596,7 +595,7 @@ namespace CalleRex.Views
                             TextBlock tpag = new TextBlock();
                             // Numbering is 1-based from the pages already added, so this page gets
                             // the number Count + 1.
-                            tpag.Text = $"Pag. {_elementsstoPrint.Count + 1}";
+                            tpag.Text = $"Pag. {_elementsToPrint.Count + 1}";
                             tpag.FontSize = 10;
                             tpag.TextAlignment = TextAlignment.Right;
                             tpag.VerticalAlignment = VerticalAlignment.Bottom;
@@ -605,7 +604,7 @@ namespace CalleRex.Views
                             Grid.SetColumn(tpag, 0);
                             Grid.SetRow(tpag, row);
 
-                            _elementsstoPrint.Add(gridpag);
+                            _elementsToPrint.Add(gridpag);
                             gridpag = new Grid();
                             gridpag.Padding = new Thickness(30, 30, 30, 40);
                             gridpag.RowSpacing = 8;
@@ -670,7 +669,7 @@ namespace CalleRex.Views
 
                     gridpag.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
                     TextBlock tpag2 = new TextBlock();
-                    tpag2.Text = $"Pag. {_elementsstoPrint.Count + 1}";
+                    tpag2.Text = $"Pag. {_elementsToPrint.Count + 1}";
                     tpag2.FontSize = 10;
                     tpag2.TextAlignment = TextAlignment.Right;
                     tpag2.VerticalAlignment = VerticalAlignment.Bottom;
@@ -679,7 +678,7 @@ namespace CalleRex.Views
                     Grid.SetColumn(tpag2, 0);
                     Grid.SetRow(tpag2, row);
 
-                    _elementsstoPrint.Add(gridpag);
+                    _elementsToPrint.Add(gridpag);
 
                     tpag2 = null;
                 }
@@ -715,7 +714,7 @@ namespace CalleRex.Views
 
                             gridpag.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
                             TextBlock tpag = new TextBlock();
-                            tpag.Text = $"Pag. {_elementsstoPrint.Count + 1}";
+                            tpag.Text = $"Pag. {_elementsToPrint.Count + 1}";
                             tpag.FontSize = 10;
                             tpag.TextAlignment = TextAlignment.Right;
                             tpag.VerticalAlignment = VerticalAlignment.Bottom;
@@ -724,7 +723,7 @@ namespace CalleRex.Views
                             Grid.SetColumn(tpag, 0);
                             Grid.SetRow(tpag, row);
 
-                            _elementsstoPrint.Add(gridpag);
+                            _elementsToPrint.Add(gridpag);
                             gridpag = new Grid();
                             gridpag.Padding = new Thickness(30, 30, 30, 40);
                             gridpag.RowSpacing = 8;
@@ -767,18 +766,17 @@ namespace CalleRex.Views
                             tcont = null;
                             tpag = null;
                         }
-                        Donazione tmp = (Donazione)donazione;
                         if (alternato)
                         {
 
-                            AddDonazione(tmp, gridLotti, rowdetails++, colorebold, sfondo);
+                            AddDonazione(donazione, gridLotti, rowdetails++, colorebold, sfondo);
                         }
                         else
                         {
-                            AddDonazione(tmp, gridLotti, rowdetails++, colorebold, sfondobase);
+                            AddDonazione(donazione, gridLotti, rowdetails++, colorebold, sfondobase);
                         }
                         alternato = !alternato;
-                        totale += tmp.Importo;
+                        totale += donazione.Importo;
                     }
                     // The total takes the row after the last donation, and the footer goes below
                     // it.
@@ -791,7 +789,7 @@ namespace CalleRex.Views
 
                     gridpag.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
                     TextBlock tpag2 = new TextBlock();
-                    tpag2.Text = $"Pag. {_elementsstoPrint.Count + 1}";
+                    tpag2.Text = $"Pag. {_elementsToPrint.Count + 1}";
                     tpag2.FontSize = 10;
                     tpag2.TextAlignment = TextAlignment.Right;
                     tpag2.VerticalAlignment = VerticalAlignment.Bottom;
@@ -800,7 +798,7 @@ namespace CalleRex.Views
                     Grid.SetColumn(tpag2, 0);
                     Grid.SetRow(tpag2, row);
 
-                    _elementsstoPrint.Add(gridpag);
+                    _elementsToPrint.Add(gridpag);
 
                     tpag2 = null;
                 }
@@ -822,7 +820,7 @@ namespace CalleRex.Views
                 StampaPage_Loaded(this, null);
             }
             // This path always reports true, including when an error was caught above.
-            return await Task.FromResult(true);
+            return true;
         }
         /// <summary>
         /// Lays out one slip sheet. Columns are sized 2.8 : 5.5 : 4, and six star rows set the
