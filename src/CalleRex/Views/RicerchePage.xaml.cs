@@ -90,14 +90,14 @@ namespace CalleRex.Views
             // filtro per tipo (gruppo)
             if (!string.IsNullOrEmpty(tipo_ini.Text))
             {
-                int.TryParse(tipo_ini.Text, out var cate);
+                int.TryParse(tipo_ini.Text, out var gruppo);
                 if (!string.IsNullOrEmpty(tipo_fin.Text))
                 {
-                    int.TryParse(tipo_fin.Text, out var cate_fin);
-                    items.RemoveAll(o => o.Gruppo < cate || o.Gruppo > cate_fin);
+                    int.TryParse(tipo_fin.Text, out var gruppo_fin);
+                    items.RemoveAll(o => o.Gruppo < gruppo || o.Gruppo > gruppo_fin);
                 }
                 else
-                    items.RemoveAll(o => o.Gruppo != cate);
+                    items.RemoveAll(o => o.Gruppo != gruppo);
             }
             // filtro per nome cognome
             if (!string.IsNullOrEmpty(nome.Text))
@@ -116,25 +116,25 @@ namespace CalleRex.Views
             // filtro per numero di donazioni
             if (!string.IsNullOrEmpty(numero.Text))
             {
-                int.TryParse(numero.Text, out var cate);
+                int.TryParse(numero.Text, out var numero_min);
                 // Counts all of the donor's donations, ignoring the date range. A donor is kept at
                 // N or more donations.
-                items.RemoveAll(o => GetNumeroDonazioni(o) < cate);
+                items.RemoveAll(o => GetNumeroDonazioni(o) < numero_min);
             }
             // filtro per valore delle donazioni
             if (!string.IsNullOrEmpty(valore.Text))
             {
-                decimal.TryParse(valore.Text, out var cate);
+                decimal.TryParse(valore.Text, out var valore_min);
                 // A picker left empty leaves its end of the range open. AddDays(1) makes the "Al" day
                 // inclusive: 1–31 March searches from midnight 1 March up to, but not including,
                 // midnight 1 April.
-                items = items.Where(o => GetValoreDonazione(o, data_ini.Date?.Date ?? DateTime.MinValue, data_fin.Date?.Date.AddDays(1) ?? DateTime.MaxValue) >= cate).ToList();
+                items = items.Where(o => GetValoreDonazione(o, data_ini.Date?.Date ?? DateTime.MinValue, data_fin.Date?.Date.AddDays(1) ?? DateTime.MaxValue) >= valore_min).ToList();
             }
             // Sorts by postal code, then city, then name. Printing receives this order.
-            var gino = items.OrderBy(o => o.CAPNumerico).ThenBy(o => o.Citta).ThenBy(o => o.Nominativo);
+            var ordinati = items.OrderBy(o => o.CAPNumerico).ThenBy(o => o.Citta).ThenBy(o => o.Nominativo);
             // The query is lazy, so it runs again whenever the list enumerates it. The print
             // buttons take a ToList snapshot.
-            itemListView.ItemsSource = gino;
+            itemListView.ItemsSource = ordinati;
         }
 
         private int GetNumeroDonazioni(Donatore donatore)
@@ -168,21 +168,21 @@ namespace CalleRex.Views
             {
                 // Before the first search, ItemsSource is still the ViewModel binding. If that is
                 // not a sequence of Donatore, nothing is printed.
-                if (!(itemListView.ItemsSource is IEnumerable<Donatore> ido)) return;
-                NavigationService.Navigate(typeof(StampaPage), ido.ToList());
+                if (!(itemListView.ItemsSource is IEnumerable<Donatore> donatori)) return;
+                NavigationService.Navigate(typeof(StampaPage), donatori.ToList());
             }
             else if (button.Label == "Etichette")
             {
-                if (!(itemListView.ItemsSource is IEnumerable<Donatore> ido)) return;
+                if (!(itemListView.ItemsSource is IEnumerable<Donatore> donatori)) return;
                 // StampaPage receives the mode string first and the donor list second.
-                object[] oo = new object[] { "etichette", ido.ToList() };
-                NavigationService.Navigate(typeof(StampaPage), oo);
+                object[] parametri = new object[] { "etichette", donatori.ToList() };
+                NavigationService.Navigate(typeof(StampaPage), parametri);
             }
             else if (button.Label == "Stampa bollettini")
             {
-                if (!(itemListView.ItemsSource is IEnumerable<Donatore> ido)) return;
-                object[] oo = new object[] { "bollettini", ido.ToList() };
-                NavigationService.Navigate(typeof(StampaPage), oo);
+                if (!(itemListView.ItemsSource is IEnumerable<Donatore> donatori)) return;
+                object[] parametri = new object[] { "bollettini", donatori.ToList() };
+                NavigationService.Navigate(typeof(StampaPage), parametri);
             }
         }
 
