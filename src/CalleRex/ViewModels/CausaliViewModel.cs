@@ -19,13 +19,12 @@ namespace CalleRex.ViewModels
             LoadDescending = true;
             // Each entry here needs a matching key added in FillFields, with a value of the
             // declared type.
-            List<PersistFieldInfo> info = new List<PersistFieldInfo>()
+            _info = new List<PersistFieldInfo>()
             {
                 new PersistFieldInfo { Name = "Codice", Tipo = typeof(string) },
                 new PersistFieldInfo { Name = "Descrizione", Tipo = typeof(string) },
                 new PersistFieldInfo { Name = "Importo", Tipo = typeof(decimal) },
             };
-            _info = info;
         }
 
         protected override Hashtable FillFields(Causale item, List<PersistFieldInfo> info)

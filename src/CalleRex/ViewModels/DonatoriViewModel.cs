@@ -16,7 +16,7 @@ namespace CalleRex.ViewModels
             LoadDescending = true;
             // The field list and the keys in FillFields must stay in step: same names, and values
             // of the declared type.
-            List<PersistFieldInfo> info = new List<PersistFieldInfo>()
+            _info = new List<PersistFieldInfo>()
             {
                 new PersistFieldInfo { Name = "Codice", Tipo = typeof(string) },
                 new PersistFieldInfo { Name = "Nominativo", Tipo = typeof(string) },
@@ -30,7 +30,6 @@ namespace CalleRex.ViewModels
                 new PersistFieldInfo { Name = "Email", Tipo = typeof(string) },
                 new PersistFieldInfo { Name = "AnnoNascita", Tipo = typeof(int) },
             };
-            _info = info;
         }
 
         protected override Hashtable FillFields(Donatore item, List<PersistFieldInfo> info)
