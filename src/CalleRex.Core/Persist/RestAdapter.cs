@@ -150,10 +150,9 @@ namespace CalleRex.Core.Persist
 			
 			// The command is serialized as a JSON string so quotes and backslashes inside it are
 			// escaped.
-			string jsonDiComandnString = "{\"command_string\":" + JsonConvert.SerializeObject(command_string) + "}" ;
-			var content = new StringContent(jsonDiComandnString, Encoding.UTF8, "application/json");
-			object rs = await PostAsync ("EXECUTES", content);
-			return rs;
+			string jsonDelComando = "{\"command_string\":" + JsonConvert.SerializeObject(command_string) + "}" ;
+			var content = new StringContent(jsonDelComando, Encoding.UTF8, "application/json");
+			return await PostAsync ("EXECUTES", content);
 		}
 
 		/// <summary>
@@ -163,7 +162,7 @@ namespace CalleRex.Core.Persist
 		public async void ExecuteAsync(string command_string)
 		{
 			var content = new StringContent(command_string);
-			object rs = await PostAsync("EXECUTE", content);
+			await PostAsync("EXECUTE", content);
 		}
 
 		/// <summary>
