@@ -10,7 +10,7 @@ using Xunit;
 namespace CalleRex.Tests
 {
     /// <summary>
-    /// The jobs' logic through the manager and the app's view models, against the stub server.
+    /// The app's logic through the manager and its view models, against the stub server.
     /// </summary>
     [Collection("server")]
     public class ManagerTests
